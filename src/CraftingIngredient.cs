@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+[CreateAssetMenu(fileName = "Ingredient", menuName = "Crafting/Ingredient")]
+public class CraftingIngredient : ScriptableObject {
+    public string Name;
+    public Sprite Icon;
+}
