@@ -68,7 +68,7 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    var serialized = engineType ? !f.IsInitOnly : (f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField));
+                    var serialized = engineType ? !f.IsInitOnly : f.IsPublic || f.IsDefined(typeof(SerializeField));
                     if (!serialized) continue;
                     var value = f.GetValue(from);
                     if (value is Object o && map.TryGetValue(o, out var mapped)) value = mapped;

@@ -140,7 +140,7 @@ namespace UnityEngine
         public override string ToString()
         {
             foreach (var (name, c) in new[] { ("white", white), ("yellow", yellow), ("green", green), ("grey", grey), ("red", red), ("blue", blue), ("black", black), ("clear", clear) })
-                if (Math.Abs(r - c.r) + Math.Abs(g - c.g) + Math.Abs(b - c.b) + Math.Abs(a - c.a) < 0.01f) return name;
+                if (Math.Abs(r - c.r) + Math.Abs(g - c.g) + Math.Abs(b - c.b) < 0.06f && a > 0.5f == c.a > 0.5f) return name;
             return $"rgba({r:0.00}, {g:0.00}, {b:0.00}, {a:0.00})";
         }
     }
