@@ -127,6 +127,9 @@ public class JobTests : GameTest
 
         Do("dream");
         Assert.Equal(WorldState.InReality, World);
+        Do("wait 3", "dream");
+        Assert.Equal(WorldState.InDream, World);
+        Assert.Matches("music dream-theme at 5\\.", Engine.Screen());
     }
 
     [Fact]
