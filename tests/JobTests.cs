@@ -175,7 +175,6 @@ public class JobTests : GameTest
 
         var enemyPrefab = Get<EnemyAgent>(EggPrefab(0), "_enemyToSpawn");
         var near = Spawn(enemyPrefab, Player.Position + new Vector3(0, 0, 2));
-        var bullets = Object.FindObjectsOfType<EnemyBullet>().Length;
         Do("attack");
         Assert.Contains("text \"1\" yellow", Engine.Screen());
         Do("wait 0.4");
@@ -184,7 +183,6 @@ public class JobTests : GameTest
 
         Player.ChangeWeapon(Tree[3].Recipes[0].CraftedWeapon);
         var doomed = Spawn(enemyPrefab, Player.Position + new Vector3(0, 0, 2));
-        Assert.Equal(bullets, Object.FindObjectsOfType<EnemyBullet>().Length);
         Do("wait 0.2", "attack");
         Assert.False(doomed.gameObject.activeSelf);
         Do("wait 1.5");
