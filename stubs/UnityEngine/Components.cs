@@ -154,17 +154,14 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public readonly Dictionary<int, float> Floats = new Dictionary<int, float>();
-        public int LastTrigger;
         public static int StringToHash(string name) => Shader.PropertyToID(name);
-        public void SetFloat(int id, float value) => Floats[id] = value;
-        public void SetTrigger(int id) => LastTrigger = id;
+        public void SetFloat(int id, float value) { }
+        public void SetTrigger(int id) { }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
+        public void Play() { }
     }
 
     public class GUILayoutOption { }

@@ -222,8 +222,6 @@ namespace UnityEngine
         public static void print(object message) => Debug.Log(message);
     }
 
-    public enum Space { Self, World }
-
     public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
@@ -231,8 +229,6 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
         public Transform parent { get; private set; }
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
 
         internal IEnumerable<Transform> Descendants() => children.SelectMany(c => new[] { c }.Concat(c.Descendants()));
 
