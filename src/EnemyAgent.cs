@@ -304,6 +304,13 @@ public class EnemyAgent : DreammableProp, IHittable
     EnemyWasKilled?.Invoke(this, this);
   }
   
+  public override void Deactivate()
+  {
+    // A despawned enemy is no longer living, so the next dream does not bring it back.
+    _isActive = false;
+    base.Deactivate();
+  }
+
   protected override void TurnReality()
   {
     gameObject.SetActive(false);

@@ -205,13 +205,15 @@ public class JobTests : GameTest
         target.SetVelocity(Vector3.zero, 0);
         Do("attack");
         Assert.False(target.gameObject.activeSelf);
-        Assert.Contains("Bullet burst", Object.FindObjectsOfType<PoolableParticle>().Single().name);
+        Assert.Contains($"Bullet burst at {target.transform.position}", Engine.Screen());
 
         Spawn(prefab, new Vector3(8, 0, -10)).SetVelocity(new Vector3(0, 0, 1), 1);
         Do("wait 5");
         Assert.Equal(WorldState.InReality, World);
         Assert.Empty(Object.FindObjectsOfType<EnemyBullet>());
-        Assert.Contains("text \"90/100hp\"", Engine.Screen());
+        screen = Engine.Screen();
+        Assert.Contains("text \"90/100hp\"", screen);
+        Assert.DoesNotContain("Bullet burst", screen);
     }
 
     [Fact]
@@ -236,12 +238,17 @@ public class JobTests : GameTest
     [Fact]
     public void ACraftFinishesTheStageAndEveryEnemyGoes()
     {
+        Find<EnemyManager>().enabled = false;
+        Do("dream");
         var enemy = Spawn(Get<EnemyAgent>(EggPrefab(0), "_enemyToSpawn"), new Vector3(8, 0, -10));
+        Do("wait 5.2");
         ToTable();
         Give("Wood", 2);
-        Do("click Wooden sword");
+        Do("click Wooden sword", "move -1 0 1", "wait 0.5", "dream");
         Assert.Equal(1, Gameplay.CurrentStage);
+        Assert.Equal(WorldState.InDream, World);
         Assert.False(enemy.gameObject.activeSelf);
+        Assert.DoesNotContain("Jumper at", Engine.Screen());
     }
 
     [Fact]
