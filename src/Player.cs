@@ -119,11 +119,11 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Entering the dream takes more than 30% mana, and only from reality.
+    /// Entering the dream takes more than 30% mana, from any world but the dream itself.
     /// </summary>
     private void EnterDream()
     {
-        if (GameplayManager.WorldState != WorldState.InReality || CurrentMana / _maxMana <= 0.3f)
+        if (GameplayManager.WorldState == WorldState.InDream || CurrentMana / _maxMana <= 0.3f)
         {
             return;
         }

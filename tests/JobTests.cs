@@ -77,6 +77,11 @@ public class JobTests : GameTest
         Assert.DoesNotContain("Wooden sword", Engine.Screen());
         Assert.Equal(WorldState.InReality, World);
         Assert.Equal(60, Camera.main.fieldOfView, 1);
+
+        Do("move 1 0 1", "wait 0.5", "dream", "wait 1");
+        Assert.Equal(WorldState.InDream, World);
+        Assert.DoesNotContain("Wooden sword", Engine.Screen());
+        Assert.Equal(60, Camera.main.fieldOfView, 1);
     }
 
     [Fact]
