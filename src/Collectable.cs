@@ -27,6 +27,7 @@ public class Collectable : PoolableObject {
     private static readonly int MainTexture = Shader.PropertyToID("_BaseMap");
 
     private MaterialPropertyBlock _propertyBlock;
+    private Texture2D _texture;
 
     private AudioManager _audioManager;
 
@@ -61,8 +62,11 @@ public class Collectable : PoolableObject {
 
         Sprite sprite = ingredient.Icon;
         // Copies the sprite's region into its own texture so an atlas-packed icon shows alone on
-        // the mesh.
-        Texture2D tex = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
+        // the mesh. The copy an earlier spawn made is released first, so reuse does not pile up.
+        if (_texture) {
+            Destroy(_texture);
+        }
+        Texture2D tex = _texture = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
         Color[] rec = sprite.texture.GetPixels((int)sprite.textureRect.x, (int)sprite.textureRect.y,
             (int)sprite.textureRect.width, (int)sprite.textureRect.height);
         tex.SetPixels(rec);

@@ -27,14 +27,15 @@ public class CrackedEgg : DreamWorldProp
   public override void Spawn(Vector3 position, Quaternion rotation)
   {
     base.Spawn(position, rotation);
+    _isActive = true;
     _top.transform.localPosition = _initialPosTop;
     _bot.transform.localPosition = _initialPosBot;
     var angle = UnityEngine.Random.Range(0f, 360f);
     var secondAngle = 180f - angle;
-    // Each half flies out at horizontal speed 20 and upward speed 5, in directions derived from
-    // the random angle.
-    _top.velocity = new Vector3(Mathf.Cos(angle) * 20, 5, Mathf.Sin(angle) * 20);
-    _bot.velocity = new Vector3(Mathf.Cos(secondAngle) * 20, 5, Mathf.Sin(secondAngle) * 20);
+    // Each half flies out at horizontal speed 20 and upward speed 5, the bottom one mirrored
+    // across the z axis from the top one's random direction.
+    _top.velocity = new Vector3(Mathf.Cos(angle * Mathf.Deg2Rad) * 20, 5, Mathf.Sin(angle * Mathf.Deg2Rad) * 20);
+    _bot.velocity = new Vector3(Mathf.Cos(secondAngle * Mathf.Deg2Rad) * 20, 5, Mathf.Sin(secondAngle * Mathf.Deg2Rad) * 20);
     AwaitDespawn();
   }
   

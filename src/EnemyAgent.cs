@@ -51,6 +51,9 @@ public class EnemyAgent : DreammableProp, IHittable
     base.Spawn(position, rotation);
     _health = _maxHealth;
     _isActive = true;
+    // Death cancels the knockback recovery, so a pooled enemy recovers here.
+    _isBeingKnocked = false;
+    GetComponent<NavMeshAgent>().enabled = true;
     LookAt(Player.CurrentPlayerPosition);
     EnemyWasSpawned?.Invoke(this, this);
   }

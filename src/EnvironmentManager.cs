@@ -176,7 +176,12 @@ public class EnvironmentManager : MonoBehaviour
 
     private void OnDestroy()
     {
+        if (!_gameplayManager)
+        {
+            return;
+        }
         _gameplayManager.WorldChanged -= OnWorldChanged;
         _gameplayManager.PlayerForcedWorldChange -= OnPlayerForcedWorldChange;
+        _gameplayManager.GameFinished -= OnGameFinished;
     }
 }

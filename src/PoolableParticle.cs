@@ -12,7 +12,7 @@ public class PoolableParticle : PoolableObject
 
   private void Awake()
   {
-    GetComponent<ParticleSystem>();
+    _particleSystem = GetComponent<ParticleSystem>();
   }
   public override void Spawn(Vector3 position, Quaternion rotation)
   {

@@ -192,6 +192,12 @@ public class JobTests : GameTest
         Assert.False(doomed.gameObject.activeSelf);
         Do("wait 1.5");
         Assert.Equal(1, Find<InventoryManager>().GetTotal(Ingredient("Slime")));
+
+        // The killed enemy comes back from the pool outside the arena and walks back in.
+        var back = Spawn(enemyPrefab, new Vector3(14, 0, -5));
+        Assert.Same(doomed, back);
+        Do("wait 3");
+        Assert.True(back.transform.position.x < 11.3f && back.transform.position.z < 1.28f);
     }
 
     [Fact]
